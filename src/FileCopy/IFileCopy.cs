@@ -1,0 +1,11 @@
+using System.ServiceModel;
+
+namespace WcfService.Services.FileCopy
+{
+    [ServiceContract]
+    public interface IFileCopy
+    {
+        [OperationContract]
+        bool CopyFile(Anexo anexo);
+    }
+}
