@@ -1,0 +1,1 @@
+-- Stand-in for the ERP's company database: the tables that the MotorII layer reads and writes.
