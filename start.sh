@@ -25,7 +25,7 @@ fi
 pids=()
 stop() {
     for pid in "${pids[@]}"; do kill "$pid" 2>/dev/null || true; done
-su postgres -c "$PG_BIN/pg_ctl -D '$RUN/pg' -m fast stop" > /dev/null 2>&1 || true
+    su postgres -s /bin/sh -c "$PG_BIN/pg_ctl -D '$PG_DIR/data' -m fast stop" > /dev/null 2>&1 || true
     wait 2>/dev/null || true
 }
 trap stop EXIT
