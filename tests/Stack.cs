@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using WcfService.Services.Authentication;
 using Npgsql;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -13,12 +16,28 @@ namespace Tests
     {
         public static readonly string Root = FindRoot(AppDomain.CurrentDomain.BaseDirectory);
 
-        /// <summary>A client of one service; its calls share one session cookie.</summary>
-        public static T Client<T>(string service)
+        /// <summary>A client of one service; its calls share one session cookie, the one in cookies when given.</summary>
+        public static T Client<T>(string service, CookieContainer cookies = null)
         {
-            BasicHttpBinding binding = new BasicHttpBinding { AllowCookies = true };
+            BasicHttpBinding binding = new BasicHttpBinding { AllowCookies = true, MaxReceivedMessageSize = 1 << 24 };
             string url = "http://127.0.0.1:8099/" + service + "/" + service + ".svc";
-            return new ChannelFactory<T>(binding, new EndpointAddress(url)).CreateChannel();
+            CustomBinding custom = new CustomBinding(binding);
+            custom.Elements.Insert(0, new HttpCookieContainerBindingElement());
+            ChannelFactory<T> factory = new ChannelFactory<T>(custom, new EndpointAddress(url));
+            factory.Open();
+            if (cookies != null)
+            {
+                factory.GetProperty<IHttpCookieContainerManager>().CookieContainer = cookies;
+            }
+            return factory.CreateChannel();
+        }
+
+        /// <summary>A client of one service in a session that has called Authenticate.</summary>
+        public static T Signed<T>(string service)
+        {
+            CookieContainer cookies = new CookieContainer();
+            Client<IAuthentication>("Authentication", cookies).Authenticate("tester", "secret");
+            return Client<T>(service, cookies);
         }
 
         public static List<object[]> Rows(string sql, params object[] values)
