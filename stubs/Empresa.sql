@@ -9,3 +9,8 @@ CREATE TABLE contasbancariasterc (tipoentidade text, entidade text, conta text, 
 CREATE TABLE outrasretencoes (tipoentidade text, entidade text, retencao text, taxa float8 NOT NULL DEFAULT 0,
     PRIMARY KEY (tipoentidade, entidade, retencao));
 CREATE TABLE centroscusto (centro text PRIMARY KEY, descricao text);
+
+CREATE TABLE paises (codigo text PRIMARY KEY, descricao text);
+CREATE TABLE distritos (codigo text PRIMARY KEY, descricao text);
+CREATE TABLE distritoconcelhos (distrito text, concelho text, descricao text, PRIMARY KEY (distrito, concelho));
+CREATE TABLE distritoconcfreguesias (distrito text, concelho text, freguesia text, descricao text, PRIMARY KEY (distrito, concelho, freguesia));
