@@ -142,10 +142,10 @@ namespace WcfService.Services.DocumentosCompras
                     Argumentos = "Exception:" + ex.Message
                 });
                 appADO.SaveChanges();
-                // On failure this calls TerminaTransaccao, not FechaEmpresaTrabalho, so the
-                // company is left open. If the failure came before IniciaTransaccao, there is no
-                // transaction to end.
-                MotorDocumentosCompras.MotorPRI.TerminaTransaccao();
+                // Rolls back the whole batch and closes the company. If the failure came before
+                // IniciaTransaccao, there is no transaction to undo.
+                MotorDocumentosCompras.MotorPRI.DesfazTransaccao();
+                MotorDocumentosCompras.MotorPRI.FechaEmpresaTrabalho();
                 throw new Exception(ex.Message);
             }
         }
