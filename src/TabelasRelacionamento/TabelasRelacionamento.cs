@@ -55,7 +55,7 @@ namespace WcfService.Services.TabelasRelacionamento
             oPermissao.Empresa = HttpContext.Current.Session["Empresa"].ToString();
             oPermissao.IsAdministrator = (bool)HttpContext.Current.Session["isAdministrator"];
 
-            DataSet oDS = new Paises().GetAll(oPermissao);
+            DataSet oDS = new MotorIIServ.Paises().GetAll(oPermissao);
             return oDS;
         }
         /// <summary>
@@ -71,7 +71,7 @@ namespace WcfService.Services.TabelasRelacionamento
             oPermissao.Empresa = HttpContext.Current.Session["Empresa"].ToString();
             oPermissao.IsAdministrator = (bool)HttpContext.Current.Session["isAdministrator"];
 
-            DataSet oDS = new Paises().GetOne(chave, oPermissao);
+            DataSet oDS = new MotorIIServ.Paises().GetOne(chave, oPermissao);
             return oDS;
         }
         public DataSet GetAllFamiliasArtigos()
