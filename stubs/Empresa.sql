@@ -60,3 +60,7 @@ CREATE TABLE doccustosintegracaoartigos (artigo text PRIMARY KEY, descricao text
 -- Ledger accounts of entities, and the root accounts the automatic rule builds on.
 CREATE TABLE contascbl (tabela text, ano text, plano text, entidade text, coluna text, conta text, PRIMARY KEY (tabela, ano, plano, entidade, coluna));
 CREATE TABLE contascblraiz (tabela text, ano text, plano text, coluna text, conta text, PRIMARY KEY (tabela, ano, plano, coluna));
+
+-- Items and their stock in each warehouse (their prices are in artigomoedas).
+CREATE TABLE artigos (codigo text PRIMARY KEY, descricao text, familia text, unidade text, anulado boolean NOT NULL DEFAULT false);
+CREATE TABLE artigosarmazens (artigo text, armazem text, stock float8 NOT NULL DEFAULT 0, PRIMARY KEY (artigo, armazem));

@@ -33,9 +33,9 @@ namespace Tests
         }
 
         /// <summary>A client of one service in a session that has called Authenticate.</summary>
-        public static T Signed<T>(string service)
+        public static T Signed<T>(string service, CookieContainer cookies = null)
         {
-            CookieContainer cookies = new CookieContainer();
+            cookies = cookies ?? new CookieContainer();
             Client<IAuthentication>("Authentication", cookies).Authenticate("tester", "secret");
             return Client<T>(service, cookies);
         }
