@@ -64,3 +64,7 @@ CREATE TABLE contascblraiz (tabela text, ano text, plano text, coluna text, cont
 -- Items and their stock in each warehouse (their prices are in artigomoedas).
 CREATE TABLE artigos (codigo text PRIMARY KEY, descricao text, familia text, unidade text, anulado boolean NOT NULL DEFAULT false);
 CREATE TABLE artigosarmazens (artigo text, armazem text, stock float8 NOT NULL DEFAULT 0, PRIMARY KEY (artigo, armazem));
+
+-- Current-account documents, numbered within type and series.
+CREATE TABLE contascorrentes (tipodoc text, serie text, numdoc int, entidade text, numdocexterno text, data date, valor float8 NOT NULL DEFAULT 0,
+    PRIMARY KEY (tipodoc, serie, numdoc));

@@ -1,4 +1,3 @@
-using Primavera.Extensibility.BusinessEntities;
 using System;
 using System.ServiceModel.Web;
 using System.Web;

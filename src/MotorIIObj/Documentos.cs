@@ -44,3 +44,20 @@ namespace MotorIIObj.Mapa
         Triplicado = 3
     }
 }
+
+namespace MotorIIObj.Zalrodor
+{
+    /// <summary>
+    /// A current-account document of a third party: its type and series, the document number it
+    /// has outside the ERP, its date and its value.
+    /// </summary>
+    public class ContasCorrentes
+    {
+        public String TipoDoc { get; set; }
+        public String Serie { get; set; }
+        public String Entidade { get; set; }
+        public String NumDocExterno { get; set; }
+        public DateTime Data { get; set; }
+        public Double Valor { get; set; }
+    }
+}
