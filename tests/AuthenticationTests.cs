@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
+using System.Net;
 using WcfService.Services.Authentication;
+using WcfService.Services.Paises;
 using Xunit;
 
 namespace Tests
@@ -23,12 +25,22 @@ namespace Tests
         }
 
         [Fact]
-        public void AuthenticateByEmpresaWritesTheAuditRowWithTheGivenCompany()
+        public void AuthenticateByEmpresaOpensTheGivenCompanyAndWritesTheAuditRow()
         {
             string user = "user" + Guid.NewGuid().ToString("N");
-            Stack.Client<IAuthentication>("Authentication").AuthenticateByEmpresa("OTHER", user, "secret");
+            Stack.Client<IAuthentication>("Authentication").AuthenticateByEmpresa("DEMO", user, "secret");
 
-            Assert.Equal(new object[] { "Authentication", "AuthenticateByEmpresa", "OTHER", "username: " + user + ", password: ***, NomeEmpresa: OTHER" }, Stack.Rows(Audit, user)[0].Take(4));
+            Assert.Equal(new object[] { "Authentication", "AuthenticateByEmpresa", "DEMO", "username: " + user + ", password: ***, NomeEmpresa: DEMO" }, Stack.Rows(Audit, user)[0].Take(4));
+        }
+
+        [Fact]
+        public void AuthenticateByEmpresaOfAnUnknownCompanyFailsAndLeavesTheSessionSignedOut()
+        {
+            CookieContainer session = new CookieContainer();
+            IPaises paises = Stack.Signed<IPaises>("Paises", session);
+            Exception fault = Assert.ThrowsAny<Exception>(() => Stack.Client<IAuthentication>("Authentication", session).AuthenticateByEmpresa("OTHER", "tester", "secret"));
+            Assert.Contains("'OTHER'", fault.Message);
+            Assert.ThrowsAny<Exception>(() => paises.GetAll());
         }
     }
 }

@@ -26,6 +26,7 @@ namespace WcfService.Services.Authentication
             {
                 throw new Exception("Session is NULL");
             }
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             HttpContext.Current.Session["Username"] = username;
@@ -47,7 +48,15 @@ namespace WcfService.Services.Authentication
             appADO.SaveChanges();
             
             ErpBS engine = new ErpBS();
-            engine.AbreEmpresaTrabalho(StdBE100.StdBETipos.EnumTipoPlataforma.tpEmpresarial, ConfigurationManager.AppSettings["NomeEmpresa"], username, password, null, "DEFAULT", true);
+            try
+            {
+                engine.AbreEmpresaTrabalho(StdBE100.StdBETipos.EnumTipoPlataforma.tpEmpresarial, ConfigurationManager.AppSettings["NomeEmpresa"], username, password, null, "DEFAULT", true);
+            }
+            catch
+            {
+                HttpContext.Current.Session.Clear();
+                throw;
+            }
             engine.FechaEmpresaTrabalho();
         }
 
@@ -58,6 +67,7 @@ namespace WcfService.Services.Authentication
                 throw new Exception("Session is NULL");
             }
 
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             StdBSConfApl AplConf = new StdBSConfApl();
@@ -86,10 +96,21 @@ namespace WcfService.Services.Authentication
                 Argumentos = "username: " + username + ", password: ***, NomeEmpresa: " + NomeEmpresa
             });
             appADO.SaveChanges();
+
+            try
+            {
+                Plataforma.AbrePlataformaEmpresa(NomeEmpresa, pSSP, AplConf, StdBETipos.EnumTipoPlataforma.tpEmpresarial);
+            }
+            catch
+            {
+                HttpContext.Current.Session.Clear();
+                throw;
+            }
         }
 
         public bool IsAlive(string nomeEmpresa, string user, string password)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             StdBSConfApl AplConf = new StdBSConfApl();
