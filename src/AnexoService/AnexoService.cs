@@ -1,6 +1,7 @@
 using MotorIIObj;
 using StdBE100;
 using StdPlatBS100;
+using System;
 using System.Configuration;
 using System.IO;
 using System.Web;
@@ -30,34 +31,40 @@ namespace WcfService.Services.AnexoService
 
             MotorDocumentoCompra.MotorPRI = MotorContasCorrentes.MotorPRI;
 
-            var anexoFlag = new MotorIIObj.Anexo();
-            anexoFlag.Modulo = anexo.Modulo;
-            anexoFlag.Extension = anexo.Extension;
-            anexoFlag.Serie = anexo.Serie;
-            anexoFlag.TipoDoc = anexo.TipoDoc;
-            anexoFlag.NumDoc = anexo.NumDoc;
-            anexoFlag.FileName = anexo.Filename;
-            anexoFlag.FilePath = anexo.FilePath;
-
-            string fullPath = ConfigurationManager.AppSettings["AnexoPath"];
-
-            string filePath = Path.Combine(fullPath, Path.GetFileName(anexo.Filename));
-
-            File.WriteAllBytes(filePath, anexo.FilePath);
-
-            switch (anexo.Modulo)
+            try
             {
-                case "M":
-                    MotorContasCorrentes.AddAnexo(perm, anexoFlag);    
-                    break;
-                case "C":
-                    MotorDocumentoCompra.AddAnexo(perm, anexoFlag);
-                    break;
-                default:
-                    break;
+                var anexoFlag = new MotorIIObj.Anexo();
+                anexoFlag.Modulo = anexo.Modulo;
+                anexoFlag.Extension = anexo.Extension;
+                anexoFlag.Serie = anexo.Serie;
+                anexoFlag.TipoDoc = anexo.TipoDoc;
+                anexoFlag.NumDoc = anexo.NumDoc;
+                anexoFlag.FileName = anexo.Filename;
+                anexoFlag.FilePath = anexo.FilePath;
+
+                string fullPath = ConfigurationManager.AppSettings["AnexoPath"];
+
+                string filePath = Path.Combine(fullPath, Path.GetFileName(anexo.Filename));
+
+                File.WriteAllBytes(filePath, anexo.FilePath);
+
+                switch (anexo.Modulo)
+                {
+                    case "M":
+                        MotorContasCorrentes.AddAnexo(perm, anexoFlag);    
+                        break;
+                    case "C":
+                        MotorDocumentoCompra.AddAnexo(perm, anexoFlag);
+                        break;
+                    default:
+                        break;
+                }
             }
-            MotorContasCorrentes.MotorPRI.FechaEmpresaTrabalho();
-            MotorDocumentoCompra.MotorPRI.FechaEmpresaTrabalho();
+            finally
+            {
+                MotorContasCorrentes.MotorPRI.FechaEmpresaTrabalho();
+                MotorDocumentoCompra.MotorPRI.FechaEmpresaTrabalho();
+            }
 
             return true;
         }
@@ -65,6 +72,10 @@ namespace WcfService.Services.AnexoService
 
         public bool CopyFile(Anexo anexo)
         {          
+            if (HttpContext.Current.Session["Username"] == null)
+            {
+                throw new Exception("The session is not authenticated.");
+            }
            
             string fullPath = ConfigurationManager.AppSettings["AnexoPath"];
 

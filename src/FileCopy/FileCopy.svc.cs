@@ -1,8 +1,10 @@
 using MotorIIObj;
 using StdBE100;
 using StdPlatBS100;
+using System;
 using System.Configuration;
 using System.IO;
+using System.Web;
 
 namespace WcfService.Services.FileCopy
 {
@@ -11,6 +13,10 @@ namespace WcfService.Services.FileCopy
 
         public bool CopyFile(Anexo anexo)
         {          
+            if (HttpContext.Current.Session["Username"] == null)
+            {
+                throw new Exception("The session is not authenticated.");
+            }
            
             string fullPath = ConfigurationManager.AppSettings["AnexoPath"];
 
