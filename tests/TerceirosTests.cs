@@ -60,7 +60,7 @@ namespace Tests
         }
 
         [Fact]
-        public void OutrosTerceirosAddEditGetAndList()
+        public void OutrosTerceirosAddEditGetAndFilteredList()
         {
             IOutrosTerceiros terceiros = Stack.Signed<IOutrosTerceiros>("OutrosTerceiros");
             string code = NewCode();
@@ -70,6 +70,8 @@ namespace Tests
             Assert.Equal("Other Two", terceiros.GetOne(code).Nome);
             Assert.Equal(code, terceiros.GetOneByNIF("N" + code).Codigo);
             Assert.Contains(code, Column(terceiros.GetAll(null, null, null), "codigo"));
+            Assert.Equal(new[] { code }, Column(terceiros.GetAll("", "other TWO", "N" + code), "codigo"));
+            Assert.Empty(Column(terceiros.GetAll(code, "", "N" + code + "b"), "codigo"));
         }
 
         [Fact]

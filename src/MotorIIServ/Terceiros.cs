@@ -101,9 +101,11 @@ namespace MotorIIServ
             return Objeto<MotorIIObj.OutrosTerceiros>(perm, "SELECT * FROM outrosterceiros WHERE numcontrib = @p0 ORDER BY codigo", numContribuinte);
         }
 
-        public DataSet GetAll(Permissao perm)
+        /// <summary>The other third parties, narrowed by each filter that is not empty: code, part of the name, taxpayer number.</summary>
+        public DataSet GetAll(string codigo, string nome, string numContribuinte, Permissao perm)
         {
-            return Consulta(perm, "SELECT * FROM outrosterceiros ORDER BY codigo");
+            return Consulta(perm, "SELECT * FROM outrosterceiros WHERE (@p0 = '' OR codigo = @p0) AND (@p1 = '' OR nome ILIKE '%' || @p1 || '%')"
+                + " AND (@p2 = '' OR numcontrib = @p2) ORDER BY codigo", codigo ?? "", nome ?? "", numContribuinte ?? "");
         }
     }
 }

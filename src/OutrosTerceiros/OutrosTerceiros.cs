@@ -170,7 +170,7 @@ namespace WcfService.Services.OutrosTerceiros
                 });
                 appADO.SaveChanges();
                 MotorOutrosTerceiros.MotorPRI.FechaEmpresaTrabalho();
-                return null;
+                throw new Exception(err.Message);
             }
 
         }
@@ -253,7 +253,7 @@ namespace WcfService.Services.OutrosTerceiros
                 HttpContext.Current.Session["Username"].ToString(),
                 HttpContext.Current.Session["Password"].ToString());
 
-                var dataSet = MotorOutrosTerceiros.GetAll(perm);
+                var dataSet = MotorOutrosTerceiros.GetAll(codigoCli, NomeCli, NumContrib, perm);
 
                 MotorOutrosTerceiros.MotorPRI.FechaEmpresaTrabalho();
 
