@@ -156,7 +156,7 @@ namespace WcfService.Services.Clientes
                 });
                 appADO.SaveChanges();
                 MotorClientes.MotorPRI.FechaEmpresaTrabalho();
-                return null;
+                throw new Exception(e.Message);
             }
         }
 

@@ -144,9 +144,6 @@ namespace WcfService.Services.Fornecedores
             Perm.Empresa = HttpContext.Current.Session["Empresa"].ToString();
             Perm.IsAdministrator = (bool)HttpContext.Current.Session["isAdministrator"];
 
-            // Unlike every other method here, a failure is logged and then swallowed, and the
-            // method returns null. A caller cannot tell a failed lookup from a null result, and
-            // cannot see the error message.
             try
             {
                 MotorFornecedores.MotorPRI = new ErpBS100.ErpBS();
@@ -171,14 +168,12 @@ namespace WcfService.Services.Fornecedores
                 appADO.SaveChanges();
 
                 MotorFornecedores.MotorPRI.FechaEmpresaTrabalho();
-                // Also returns null if the close in the line above does not throw. If the close
-                // does throw, that exception propagates instead.
-                return null;
+                throw new Exception(e.Message);
             }
         }
 
         /// <summary>
-        /// Looks up a supplier by taxpayer number instead of by key. Unlike GetOne, failures here
+        /// Looks up a supplier by taxpayer number instead of by key. As in GetOne, failures here
         /// are rethrown.
         /// </summary>
         public MotorIIObj.Flag.Fornecedor GetOneByNIF(string numContribuinte)
