@@ -7,7 +7,7 @@ using MotorIIServ;
 namespace WcfService.Services.TabelasRelacionamento
 {
     /// <summary>
-    /// Service implementation for the lookup-table endpoints. Almost every method follows the same
+    /// Service implementation for the lookup-table endpoints. Every method follows the same
     /// sequence: attach the assembly resolver, build a Permissao from the ASP.NET session, then
     /// delegate to a MotorIIServ class. The session must hold "Username", "Empresa" and
     /// "isAdministrator" before any call. A missing key makes ToString throw
@@ -17,8 +17,9 @@ namespace WcfService.Services.TabelasRelacionamento
     {
         public DataSet GetAllCondPag()
         {
-            // The resolver is attached before any MotorIIServ type is touched, so platform
+            // The resolver is attached, once, before any MotorIIServ type is touched, so platform
             // assemblies that load during the call can be found in the platform folder.
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -34,6 +35,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllModPag()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -47,6 +49,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllPaises()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -63,6 +66,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public DataSet GetOnePaises(string chave)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -76,6 +80,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllFamiliasArtigos()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -92,6 +97,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public Familia GetOneFamiliasArtigos(string familia)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -107,6 +113,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public DataSet GetAllSubFamiliasArtigos(string familia)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -123,6 +130,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public SubFamilia GetOneSubFamiliasArtigos(string familia, string subFamilia)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -135,6 +143,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllTiposArtigos()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -147,6 +156,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllArtigosMarcas()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -159,6 +169,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllArtigosModelos()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -171,6 +182,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllTipoFaltas()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -182,6 +194,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllTipoTerceiro()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -194,6 +207,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllTipoDocumentosVenda()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -211,6 +225,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public DataSet GetAllTipoDocumentosCCT(string Natureza, string TipoDocumento, bool Clientes, bool OutrosDevedores)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);            
 
             //Get User/Company
@@ -223,6 +238,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllTipoDocumentosCompra()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -238,6 +254,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public DataSet GetAllSeriesTipoDocumentosCCT(string tipoDoc)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             //Get User/Company
             MotorIIObj.Permissao oPermissao = new MotorIIObj.Permissao();
@@ -255,6 +272,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public DataSet GetAllSeriesDocumentosVenda(string tipoDoc)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
 
@@ -272,6 +290,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public DataSet GetNumViasDocSeriesDocumentosVenda(string tipoDoc, string serie)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
 
@@ -285,6 +304,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllSeriesDocumentosCompra(string tipoDoc)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -301,6 +321,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public DataSet GetNumViasDocSeriesDocumentosCompra(string tipoDoc, string serie)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
 
@@ -314,6 +335,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllBancos()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -329,6 +351,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public DataSet GetAllContasBancarias(string banco)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -341,6 +364,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllUnidadesExploracao()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
 
@@ -357,6 +381,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public DataSet GetOneArtigosMoedas(string artigo)
         {
+            System.AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             System.AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
 
@@ -370,6 +395,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllArtigosMoedas()
         {
+            System.AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             System.AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -384,6 +410,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllCategorias()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
 
@@ -397,6 +424,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllDepartamentos()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
 
@@ -410,6 +438,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllTipoHoraExtra()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
            
 
@@ -423,6 +452,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllIvas()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
 
@@ -434,11 +464,11 @@ namespace WcfService.Services.TabelasRelacionamento
 
             return new Ivas().GetAll(oPermissao);
         }
-        /// <summary>
-        /// This method reads the session and calls Armazens without attaching the resolver first.
-        /// </summary>
         public DataSet GetAllArmazens()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
+            AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
+
             //Get User/Company
             MotorIIObj.Permissao oPermissao = new MotorIIObj.Permissao();
             oPermissao.Utilizador = HttpContext.Current.Session["Username"].ToString();
@@ -449,6 +479,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllVendedores()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
 
@@ -503,6 +534,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllDocVendasIntegracao()
         {
+            System.AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             System.AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             
             //Get User/Company
@@ -515,6 +547,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllDocVendasIntegracaoArtigos()
         {
+            System.AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             System.AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -527,6 +560,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllDocCustosIntegracaoArtigos()
         {
+            System.AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             System.AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -542,6 +576,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public DataSet GetAllDocVendasIntegracaoByDocOrigemId(int DocOrigemId)
         {
+            System.AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             System.AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -554,6 +589,7 @@ namespace WcfService.Services.TabelasRelacionamento
         }
         public DataSet GetAllDocCustosIntegracao()
         {
+            System.AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             System.AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             
             //Get User/Company
@@ -571,6 +607,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public string GetContaCBL(string Tabela, string Ano, string Plano, string Entidade, string Coluna)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -588,6 +625,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public string SetContaCBLAutomatica(string Tabela, string Ano, string Plano, string Entidade, string Coluna)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -604,6 +642,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public string GetContaCBLAutomatica(string Tabela, string Ano, string Plano, string Entidade, string Coluna)
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
@@ -620,6 +659,7 @@ namespace WcfService.Services.TabelasRelacionamento
         /// </summary>
         public DataSet GetAllTransformacoesDocs()
         {
+            AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
             AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
 
             //Get User/Company
