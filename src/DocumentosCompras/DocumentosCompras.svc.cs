@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ServiceModel;
 using System.Web;
+using System.Web.Script.Serialization;
 
 namespace WcfService.Services.DocumentosCompras
 {
@@ -93,7 +94,7 @@ namespace WcfService.Services.DocumentosCompras
 
         /// <summary>
         /// Adds several documents inside one ERP transaction and returns one integer per item from
-        /// the engine. The audit row records the array's type name, not its contents.
+        /// the engine. The audit row records the documents as JSON.
         /// </summary>
         public List<int> AddArr(MotorIIObj.Flag.DocumentoCompra[] obj)
         {
@@ -105,7 +106,7 @@ namespace WcfService.Services.DocumentosCompras
                 Metodo = "AddArr",
                 Utilizador = HttpContext.Current.Session["Username"].ToString(),
                 Empresa = HttpContext.Current.Session["Empresa"].ToString(),
-                Argumentos = "obj[]:" + obj
+                Argumentos = "obj[]:" + new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Serialize(obj)
             });
 
             appADO.SaveChanges();

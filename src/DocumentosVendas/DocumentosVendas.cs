@@ -76,8 +76,7 @@ namespace WcfService.Services.DocumentosVendas
 
         public List<int> AddArr(MotorIIObj.Flag.DocumentoVenda[] obj)
         {
-            // Concatenating the array writes its type name, not its contents, into Argumentos.
-            appADO.Registos.Add(new L_Registo { SessionId = HttpContext.Current.Session.SessionID, Data = DateTime.Now, Classe = "DocumentosVendas", Metodo = "AddArr", Utilizador = HttpContext.Current.Session["Username"].ToString(), Empresa = HttpContext.Current.Session["Empresa"].ToString(), Argumentos = "Obj[]: " + obj });
+            appADO.Registos.Add(new L_Registo { SessionId = HttpContext.Current.Session.SessionID, Data = DateTime.Now, Classe = "DocumentosVendas", Metodo = "AddArr", Utilizador = HttpContext.Current.Session["Username"].ToString(), Empresa = HttpContext.Current.Session["Empresa"].ToString(), Argumentos = "Obj[]: " + new JavaScriptSerializer { MaxJsonLength = int.MaxValue }.Serialize(obj) });
             appADO.SaveChanges();
             try
             {
