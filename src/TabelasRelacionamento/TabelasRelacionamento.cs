@@ -30,8 +30,7 @@ namespace WcfService.Services.TabelasRelacionamento
             // string such as "true".
             oPermissao.IsAdministrator = (bool)HttpContext.Current.Session["isAdministrator"];
 
-            DataSet oDS = new CondPagamentos().GetAll(oPermissao);
-            return oDS;
+            return new CondPagamentos().GetAll(oPermissao);
         }
         public DataSet GetAllModPag()
         {
@@ -44,8 +43,7 @@ namespace WcfService.Services.TabelasRelacionamento
             oPermissao.Empresa = HttpContext.Current.Session["Empresa"].ToString();
             oPermissao.IsAdministrator = (bool)HttpContext.Current.Session["isAdministrator"];
 
-            DataSet oDS = new ModosPag().GetAll(oPermissao);
-            return oDS;
+            return new ModosPag().GetAll(oPermissao);
         }
         public DataSet GetAllPaises()
         {
@@ -58,8 +56,7 @@ namespace WcfService.Services.TabelasRelacionamento
             oPermissao.Empresa = HttpContext.Current.Session["Empresa"].ToString();
             oPermissao.IsAdministrator = (bool)HttpContext.Current.Session["isAdministrator"];
 
-            DataSet oDS = new MotorIIServ.Paises().GetAll(oPermissao);
-            return oDS;
+            return new MotorIIServ.Paises().GetAll(oPermissao);
         }
         /// <summary>
         /// Looks up a single country by its key. The key is passed unchanged to the data layer.
@@ -75,8 +72,7 @@ namespace WcfService.Services.TabelasRelacionamento
             oPermissao.Empresa = HttpContext.Current.Session["Empresa"].ToString();
             oPermissao.IsAdministrator = (bool)HttpContext.Current.Session["isAdministrator"];
 
-            DataSet oDS = new MotorIIServ.Paises().GetOne(chave, oPermissao);
-            return oDS;
+            return new MotorIIServ.Paises().GetOne(chave, oPermissao);
         }
         public DataSet GetAllFamiliasArtigos()
         {
@@ -262,10 +258,7 @@ namespace WcfService.Services.TabelasRelacionamento
             oPermissao.Empresa = HttpContext.Current.Session["Empresa"].ToString();
             oPermissao.IsAdministrator = (bool)HttpContext.Current.Session["isAdministrator"];
 
-            // The double cast compiles whatever GetAllSeriesTipoDocumentosCCT declares as its
-            // return type. At run time it throws InvalidCastException unless the returned object
-            // really is a DataSet, and it yields null if the call returns null.
-            return (DataSet)(object)new TipoDocumentosCCT().GetAllSeriesTipoDocumentosCCT(tipoDoc, oPermissao);
+            return new TipoDocumentosCCT().GetAllSeriesTipoDocumentosCCT(tipoDoc, oPermissao);
         }
         /// <summary>
         /// Returns the sales series for one sales document type.
