@@ -148,10 +148,10 @@ namespace WcfService.Services.Fornecedores
             {
                 MotorFornecedores.MotorPRI = new ErpBS100.ErpBS();
                 MotorFornecedores.MotorPRI.AbreEmpresaTrabalho(StdBE100.StdBETipos.EnumTipoPlataforma.tpEmpresarial, HttpContext.Current.Session["Empresa"].ToString(), HttpContext.Current.Session["Username"].ToString(), HttpContext.Current.Session["Password"].ToString(), null, "DEFAULT", true);
-                MotorIIObj.Flag.Fornecedor i = MotorFornecedores.GetOneObj(chave, Perm);
+                MotorIIObj.Flag.Fornecedor fornecedor = MotorFornecedores.GetOneObj(chave, Perm);
 
                 MotorFornecedores.MotorPRI.FechaEmpresaTrabalho();
-                return i;
+                return fornecedor;
             }
             catch (Exception e)
             {
@@ -201,10 +201,10 @@ namespace WcfService.Services.Fornecedores
             {
                 MotorFornecedores.MotorPRI = new ErpBS100.ErpBS();
                 MotorFornecedores.MotorPRI.AbreEmpresaTrabalho(StdBE100.StdBETipos.EnumTipoPlataforma.tpEmpresarial, HttpContext.Current.Session["Empresa"].ToString(), HttpContext.Current.Session["Username"].ToString(), HttpContext.Current.Session["Password"].ToString(), null, "DEFAULT", true);
-                MotorIIObj.Flag.Fornecedor i = MotorFornecedores.GetOneObjByNIF(numContribuinte, Perm);
+                MotorIIObj.Flag.Fornecedor fornecedor = MotorFornecedores.GetOneObjByNIF(numContribuinte, Perm);
 
                 MotorFornecedores.MotorPRI.FechaEmpresaTrabalho();
-                return i;
+                return fornecedor;
             }
             catch (Exception e)
             {
@@ -252,10 +252,10 @@ namespace WcfService.Services.Fornecedores
             {
                 MotorFornecedores.MotorPRI = new ErpBS100.ErpBS();
                 MotorFornecedores.MotorPRI.AbreEmpresaTrabalho(StdBE100.StdBETipos.EnumTipoPlataforma.tpEmpresarial, HttpContext.Current.Session["Empresa"].ToString(), HttpContext.Current.Session["Username"].ToString(), HttpContext.Current.Session["Password"].ToString(), null, "DEFAULT", true);
-                DataSet i = MotorFornecedores.GetAll(Perm);
+                DataSet fornecedores = MotorFornecedores.GetAll(Perm);
 
                 MotorFornecedores.MotorPRI.FechaEmpresaTrabalho();
-                return i;
+                return fornecedores;
             }
             catch (Exception e)
             {

@@ -102,10 +102,10 @@ namespace WcfService.Services.OutrasRetencoes
             {
                 MotorOutrasRetencoes.MotorPRI = new ErpBS100.ErpBS();
                 MotorOutrasRetencoes.MotorPRI.AbreEmpresaTrabalho(StdBE100.StdBETipos.EnumTipoPlataforma.tpEmpresarial, HttpContext.Current.Session["Empresa"].ToString(), HttpContext.Current.Session["Username"].ToString(), HttpContext.Current.Session["Password"].ToString(), null, "DEFAULT", true);
-                DataSet i = MotorOutrasRetencoes.GetOne(entidade, tipoEntidade, Perm);
+                DataSet retencoes = MotorOutrasRetencoes.GetOne(entidade, tipoEntidade, Perm);
 
                 MotorOutrasRetencoes.MotorPRI.FechaEmpresaTrabalho();
-                return i;
+                return retencoes;
             }
             catch (Exception e)
             {
@@ -151,10 +151,10 @@ namespace WcfService.Services.OutrasRetencoes
             {
                 MotorOutrasRetencoes.MotorPRI = new ErpBS100.ErpBS();
                 MotorOutrasRetencoes.MotorPRI.AbreEmpresaTrabalho(StdBE100.StdBETipos.EnumTipoPlataforma.tpEmpresarial, HttpContext.Current.Session["Empresa"].ToString(), HttpContext.Current.Session["Username"].ToString(), HttpContext.Current.Session["Password"].ToString(), null, "DEFAULT", true);
-                DataSet i = MotorOutrasRetencoes.GetAll(Perm);
+                DataSet retencoes = MotorOutrasRetencoes.GetAll(Perm);
 
                 MotorOutrasRetencoes.MotorPRI.FechaEmpresaTrabalho();
-                return i;
+                return retencoes;
             }
             catch (Exception e)
             {

@@ -171,10 +171,10 @@ namespace WcfService.Services.Paises
             {
                 MotorPaises.MotorPRI = new ErpBS100.ErpBS();
                 MotorPaises.MotorPRI.AbreEmpresaTrabalho(StdBE100.StdBETipos.EnumTipoPlataforma.tpEmpresarial, HttpContext.Current.Session["Empresa"].ToString(), HttpContext.Current.Session["Username"].ToString(), HttpContext.Current.Session["Password"].ToString(), null, "DEFAULT", true);
-                DataSet i = MotorPaises.GetOne(chave, Perm);
+                DataSet pais = MotorPaises.GetOne(chave, Perm);
 
                 MotorPaises.MotorPRI.FechaEmpresaTrabalho();
-                return i;
+                return pais;
             }
             catch (Exception e)
             {
@@ -224,10 +224,10 @@ namespace WcfService.Services.Paises
 
                 MotorPaises.MotorPRI = new ErpBS100.ErpBS();
                 MotorPaises.MotorPRI.AbreEmpresaTrabalho(StdBE100.StdBETipos.EnumTipoPlataforma.tpEmpresarial, HttpContext.Current.Session["Empresa"].ToString(), HttpContext.Current.Session["Username"].ToString(), HttpContext.Current.Session["Password"].ToString(), null, "DEFAULT", true);
-                DataTable i = MotorPaises.GetAll(Perm).Tables[0];
+                DataTable paises = MotorPaises.GetAll(Perm).Tables[0];
 
                 MotorPaises.MotorPRI.FechaEmpresaTrabalho();
-                return i;
+                return paises;
             }
             catch (Exception e)
             {
