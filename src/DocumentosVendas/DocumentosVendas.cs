@@ -43,7 +43,7 @@ namespace WcfService.Services.DocumentosVendas
                 int idx = 0;
                 // A null obj or null Linhas throws here and goes through the catch block, which
                 // then saves the pending call record along with the exception.
-                foreach(LinhaDocumentoVenda obj2 in obj.Linhas)
+                foreach(LinhaDocumentoVenda linha in obj.Linhas)
                 {
                     // One audit row per line, numbered from 0; three lines give "linha 0", "linha
                     // 1" and "linha 2".
@@ -181,15 +181,14 @@ namespace WcfService.Services.DocumentosVendas
         {
             appADO.Registos.Add(new L_Registo { SessionId = HttpContext.Current.Session.SessionID, Data = DateTime.Now, Classe = "DocumentosVendas", Metodo = "GetAllByCliente", Utilizador = HttpContext.Current.Session["Username"].ToString(), Empresa = HttpContext.Current.Session["Empresa"].ToString(), Argumentos = "Cliente: " + cliente + ", TipoDoc: "+tipoDoc+", dataInicial: "+dataInicial+", dataFinal: "+dataFinal });
             appADO.SaveChanges();
-            // Starts as an empty list, but it is replaced by whatever the engine returns.
-            List<MotorIIObj.Flag.DocumentoVenda> aux = new List<DocumentoVenda>();
+            List<MotorIIObj.Flag.DocumentoVenda> aux;
             try
             {
                 Permissao auxPerm = new Permissao();
 
                 auxPerm.Utilizador = HttpContext.Current.Session["Username"].ToString();
                 auxPerm.Empresa = HttpContext.Current.Session["Empresa"].ToString();
-                auxPerm.IsAdministrator = ((bool)HttpContext.Current.Session["isAdministrator"]);
+                auxPerm.IsAdministrator = (bool)HttpContext.Current.Session["isAdministrator"];
 
 
                 MotorDocumentosVendas.MotorPRI = new ErpBS();
