@@ -115,7 +115,6 @@ namespace WcfService.Services.Authentication
 
             StdBSConfApl AplConf = new StdBSConfApl();
             StdPlatBS Plataforma = new StdPlatBS();
-            ErpBS Engine = new ErpBS();
             StdBETipos.EnumTipoPlataforma TipoPlataforma = StdBETipos.EnumTipoPlataforma.tpEmpresarial;
             AplConf.Instancia = "Default";
             AplConf.AbvtApl = "ERP";
