@@ -22,7 +22,6 @@ namespace WcfService.Services.AnexoService
             MotorIIServ.DocumentoCompras.Flag MotorDocumentoCompra = new MotorIIServ.DocumentoCompras.Flag();
 
             MotorContasCorrentes.MotorPRI = new ErpBS100.ErpBS();
-            MotorDocumentoCompra.MotorPRI = new ErpBS100.ErpBS();
 
             MotorContasCorrentes.MotorPRI.AbreEmpresaTrabalho(StdBETipos.EnumTipoPlataforma.tpProfissional,
                 HttpContext.Current.Session["Empresa"].ToString(),
